@@ -69,14 +69,14 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("sftp", "wrong password", "right")]
+        [InlineData("sftp", "wrong password", "right key")]
         [InlineData("ftp", "wrong password", "")]
-        [InlineData("sftp", null, "ssh-ed25519 255 AAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAA=")]
-        [InlineData("sftp", null, null)]
+        [InlineData("sftp", "right password", "ssh-ed25519 255 AAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAA=")]
+        [InlineData("sftp", "right password", null)]
         public void Connect_fails_on_a_wrong_password_a_wrong_key_or_a_null_key(string mode, string password, string key)
         {
             int port = mode == "ftp" ? FtpPort : 22;
-            Assert.Equal(-1, new WinSCPInterface().Connect(Host, User, password ?? Password, port, mode, key == "right" ? HostKey : key));
+            Assert.Equal(-1, new WinSCPInterface().Connect(Host, User, password == "right password" ? Password : password, port, mode, key == "right key" ? HostKey : key));
         }
 
         [Fact]

@@ -93,9 +93,7 @@ namespace WinSCP
         /// </summary>
         public TransferOperationResult PutFiles(string localPath, string remotePath, bool remove = false, TransferOptions options = null)
         {
-            EnsureOpened();
-            var result = new TransferOperationResult();
-            try
+            return Attempt(new TransferOperationResult(), () =>
             {
                 if (remotePath.EndsWith('/'))
                     remotePath += Path.GetFileName(localPath);
@@ -115,12 +113,7 @@ namespace WinSCP
                     sftp.UploadFile(stream, remotePath);
                 if (remove)
                     File.Delete(localPath);
-            }
-            catch (Exception e)
-            {
-                result.Failure = e;
-            }
-            return result;
+            });
         }
 
         /// <summary>
@@ -128,9 +121,7 @@ namespace WinSCP
         /// </summary>
         public TransferOperationResult GetFiles(string remotePath, string localPath, bool remove = false, TransferOptions options = null)
         {
-            EnsureOpened();
-            var result = new TransferOperationResult();
-            try
+            return Attempt(new TransferOperationResult(), () =>
             {
                 if (localPath.EndsWith('/'))
                     localPath += remotePath.Substring(remotePath.LastIndexOf('/') + 1);
@@ -149,27 +140,12 @@ namespace WinSCP
                 File.WriteAllBytes(localPath, ascii ? ToLineEnds(stream.ToArray(), Environment.NewLine) : stream.ToArray());
                 if (remove)
                     Delete(remotePath);
-            }
-            catch (Exception e)
-            {
-                result.Failure = e;
-            }
-            return result;
+            });
         }
 
         public RemovalOperationResult RemoveFiles(string path)
         {
-            EnsureOpened();
-            var result = new RemovalOperationResult();
-            try
-            {
-                Delete(path);
-            }
-            catch (Exception e)
-            {
-                result.Failure = e;
-            }
-            return result;
+            return Attempt(new RemovalOperationResult(), () => Delete(path));
         }
 
         /// <summary>
@@ -196,6 +172,23 @@ namespace WinSCP
             }
             client.Connect();
             return client;
+        }
+
+        /// <summary>
+        /// Runs an operation of an open session, keeping its failure in the result for Check.
+        /// </summary>
+        private T Attempt<T>(T result, Action operation) where T : OperationResultBase
+        {
+            EnsureOpened();
+            try
+            {
+                operation();
+            }
+            catch (Exception e)
+            {
+                result.Failure = e;
+            }
+            return result;
         }
 
         private void EnsureOpened()

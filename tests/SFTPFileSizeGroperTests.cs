@@ -33,6 +33,10 @@ namespace Tests
 
             Assert.Equal("1048576", lGroper.GetFileSize());
             Assert.Equal("4321", lGroper.GetFileSize(lOther));
+
+            // The key file logs in when the password does not.
+            lGroper.HostPassword = "wrong";
+            Assert.Equal("1048576", lGroper.GetFileSize());
         }
 
         [Fact]
@@ -47,10 +51,10 @@ namespace Tests
         }
 
         [Fact]
-        public void ToString_gives_the_settings_one_a_line()
+        public void ToString_gives_the_settings_one_a_line_with_the_password_hidden()
         {
             string lExpected = string.Join(Environment.NewLine, "", "FilePath: f", "HostName: " + Host, "HostUserName: " + User,
-                "HostPassword: " + Password, "HostSshHostKey: " + HostKey, "HostSshPrivateKey: " + KeyFile,
+                "HostPassword: ********", "HostSshHostKey: " + HostKey, "HostSshPrivateKey: " + KeyFile,
                 "WinSCPExecutableLocation: /usr/bin/winscp", "", "");
 
             Assert.Equal(lExpected, NewGroper("f").ToString());

@@ -72,6 +72,7 @@ namespace Tests
         [InlineData("sftp", "wrong password", "right key")]
         [InlineData("ftp", "wrong password", "")]
         [InlineData("sftp", "right password", "ssh-ed25519 255 AAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAA=")]
+        [InlineData("scp", "right password", "ssh-ed25519 255 AAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAA=")]
         [InlineData("sftp", "right password", null)]
         public void Connect_fails_on_a_wrong_password_a_wrong_key_or_a_null_key(string mode, string password, string key)
         {

@@ -146,7 +146,7 @@ namespace SFTPFileSizeGroper {
             lSb.AppendLine("FilePath: " + FilePath);
             lSb.AppendLine("HostName: " + HostName);
             lSb.AppendLine("HostUserName: " + HostUserName);
-            lSb.AppendLine("HostPassword: " + HostPassword);
+            lSb.AppendLine("HostPassword: " + (string.IsNullOrEmpty(HostPassword) ? "" : "********"));
             lSb.AppendLine("HostSshHostKey: " + HostSshHostKey);
             lSb.AppendLine("HostSshPrivateKey: " + HostSshPrivateKey);
             lSb.AppendLine("WinSCPExecutableLocation: " + WinSCPExecutableLocation);

@@ -194,7 +194,7 @@ namespace SFTPFileSizeGroper
                 UserName = userName,
                 Password = password,
                 SshHostKey = sshHostKey,
-                SshPrivateKey = sshPrivateKey
+                SshPrivateKeyPath = sshPrivateKey
             };
             return lSessionOptions;
         }
@@ -220,7 +220,7 @@ namespace SFTPFileSizeGroper
                 UserName = pUserName,
                 Password = pPassword,
                 SshHostKey = pSshHostKey,
-                SshPrivateKey = pSshPrivateKey
+                SshPrivateKeyPath = pSshPrivateKey
             };
             return lSessionOptions;
         }

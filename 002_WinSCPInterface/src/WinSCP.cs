@@ -57,13 +57,17 @@ namespace WinSCP_Interface
                 else if (Mode.Equals("scp")) //scp
                 {
                     sessionOptions.Protocol = Protocol.Scp;
+                    if (!Key.Equals(""))
+                    {
+                        sessionOptions.SshHostKey = Key;
+                    }
                 }
                 else //default is sftp
                 {
 
-                    // The host key is only applied on the default branch, so FTP and SCP
-                    // connections never get it. An empty Key leaves SshHostKey unset, and a null
-                    // Key throws, which the catch turns into -1.
+                    // The host key is applied to the SSH modes, SCP and this one; FTP never gets
+                    // it. An empty Key leaves SshHostKey unset, and a null Key throws, which the
+                    // catch turns into -1.
                     if (!Key.Equals(""))
                     {
                         sessionOptions.SshHostKey = Key;
@@ -75,7 +79,9 @@ namespace WinSCP_Interface
 
                 // The connection is stored in the field that PutFile, GetFile, RemoveFile,
                 // FileExists, ListDirectory and Dispose use. Calling those first throws, and every
-                // one except Dispose reports that as its failure value.
+                // one except Dispose reports that as its failure value; Dispose then does nothing.
+                // A session from an earlier Connect is disposed first.
+                session?.Dispose();
                 session = new Session();
 				session.Open(sessionOptions);
 
@@ -138,7 +144,7 @@ namespace WinSCP_Interface
 
         public void Dispose()
         {
-            session.Dispose();
+            session?.Dispose();
         }
 
 

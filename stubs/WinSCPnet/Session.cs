@@ -46,8 +46,8 @@ namespace WinSCP
                 var methods = new List<AuthenticationMethod>();
                 if (sessionOptions.Password != null)
                     methods.Add(new PasswordAuthenticationMethod(sessionOptions.UserName, sessionOptions.Password));
-                if (!string.IsNullOrEmpty(sessionOptions.SshPrivateKey))
-                    methods.Add(new PrivateKeyAuthenticationMethod(sessionOptions.UserName, new PrivateKeyFile(sessionOptions.SshPrivateKey)));
+                if (!string.IsNullOrEmpty(sessionOptions.SshPrivateKeyPath))
+                    methods.Add(new PrivateKeyAuthenticationMethod(sessionOptions.UserName, new PrivateKeyFile(sessionOptions.SshPrivateKeyPath)));
                 var connectionInfo = new ConnectionInfo(sessionOptions.HostName, port, sessionOptions.UserName, methods.ToArray());
                 sftp = Connect(new SftpClient(connectionInfo), sessionOptions.SshHostKey);
                 if (sessionOptions.Protocol == Protocol.Scp)

@@ -39,7 +39,7 @@ namespace WinSCP
         /// <summary>
         /// Path of a private key file, offered beside the password.
         /// </summary>
-        public string SshPrivateKey { get; set; }
+        public string SshPrivateKeyPath { get; set; }
     }
 
     public sealed class TransferOptions

@@ -43,7 +43,7 @@ namespace SFTPFileSizeGroper {
         /// 
         /// Copy the capture host key at the script.txt file located in the winscp product folder.
         /// Eg: if application is in C:\Program Files (x86)\WinSCP
-        /// Then the script.txt file GInputReadFilePath found in C:\Program Files (x86)\WinSCP\script.txt
+        /// Then the script.txt file can be found in C:\Program Files (x86)\WinSCP\script.txt
         /// </summary>
         public string HostSshHostKey;
 
